@@ -19,14 +19,14 @@ namespace TeldeVia.AutoUpdate.Gen
             xmlDoc.LoadXml(returnXmlStr(filelst));
             // The config file is always written to the tool's startup folder, whichever folder was
             // scanned.
-            FileInfo cfg = new FileInfo(Application.StartupPath+"\\AutoUpdater.config");
+            FileInfo cfg = new FileInfo(Application.StartupPath+Path.DirectorySeparatorChar+"AutoUpdater.config");
             if(cfg.Exists)
             {
                 // Any existing config file is removed first, so the saved file holds only this
                 // run's list.
                 cfg.Delete();
             }
-            xmlDoc.Save(Application.StartupPath + "\\AutoUpdater.config");
+            xmlDoc.Save(Application.StartupPath + Path.DirectorySeparatorChar + "AutoUpdater.config");
         }
         /// <summary>
         /// 遍历指定目录下所有文件和子目录    
@@ -79,7 +79,7 @@ namespace TeldeVia.AutoUpdate.Gen
                 // Path is made relative by removing the startup folder prefix, e.g.
                 // C:\App\bin\a.dll with startup C:\App gives bin\a.dll; files outside that folder
                 // keep their full path.
-                xml.WriteAttributeString("path",d.FullName.Replace(Application.StartupPath+"\\", String.Empty));
+                xml.WriteAttributeString("path",d.FullName.Replace(Application.StartupPath+Path.DirectorySeparatorChar, String.Empty));
                 // Every file gets the same default version.
                 xml.WriteAttributeString("lastver", "1.0.0.0");
                 xml.WriteAttributeString("size",d.Length.ToString());

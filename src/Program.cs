@@ -33,7 +33,7 @@ namespace TeldeVia.AutoUpdate.Gen
             {
                 // With no arguments the tool scans its own folder; the trailing separator matches
                 // the prefix removed from each file path.
-                upath = Application.StartupPath+"\\";
+                upath = Application.StartupPath+Path.DirectorySeparatorChar;
             }
             // Only IO errors are caught and printed; any other exception ends the program.
             try {
