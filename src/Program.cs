@@ -14,8 +14,8 @@ namespace TeldeVia.AutoUpdate.Gen
         static void Main(string[] args)
         {
             String upath = null;
-            // Default update server address, used when only a path argument is given.
-            string servurl = "http://{0}/AutoupdateService.xml";
+            // Default update server address on this machine's host name, used when no server URL is given.
+            string servurl = String.Format("http://{0}/AutoupdateService.xml", System.Net.Dns.GetHostName());
             if (args.Length > 0)
             {
                 upath = args[0];
