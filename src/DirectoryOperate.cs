@@ -45,6 +45,8 @@ namespace TeldeVia.AutoUpdate.Gen
                 FileInfo file = files[i] as FileInfo;                //是文件     
                 if (file != null)
                 {
+                    // The config file that this run replaces is not listed.
+                    if (file.FullName == Application.StartupPath + Path.DirectorySeparatorChar + "AutoUpdater.config") continue;
                     filelst.Add(file);
                     Console.WriteLine(file.FullName + "\t " + file.Length);
                 }                //对于子目录，进行递归调用     

@@ -57,10 +57,12 @@ namespace TeldeVia.AutoUpdate.Gen.Tests
             long exeSize = new FileInfo(Path.Combine(app, "AutoUpdate.Gen.exe")).Length;
 
             Run();
+            // A rerun does not list the config that the first run wrote.
+            Run();
 
             XElement cfg = XElement.Load(config);
             Assert.Equal("true", cfg.Element("Enabled").Value);
-            Assert.Equal("http://{0}/AutoupdateService.xml", cfg.Element("ServerUrl").Value);
+            Assert.Equal("http://" + System.Net.Dns.GetHostName() + "/AutoupdateService.xml", cfg.Element("ServerUrl").Value);
             Assert.Equal(new[] { "AutoUpdate.Gen.exe 1.0.0.0 " + exeSize, "a.txt 1.0.0.0 5", "sub/b.dll 1.0.0.0 2" }, LocalFiles(cfg));
         }
 
