@@ -13,8 +13,7 @@ namespace TeldeVia.AutoUpdate.Gen
         public static void Operate(String path)
         {
             DirectoryInfo dir = new DirectoryInfo(path);
-            FileSystemInfo fsinfo = dir;
-            ListFiles(fsinfo, filelst);
+            ListFiles(dir, filelst);
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.LoadXml(returnXmlStr(filelst));
             // The config file is always written to the tool's startup folder, whichever folder was
